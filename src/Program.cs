@@ -397,7 +397,7 @@ application.Connect();
                             sendToSageFail = null;
                         }
 
-                        if(sendToSage != null)
+                        if(sendToSage != null && File.Exists(files))
                         {
                             sr1.Close();
                             //If the glob/csv is in the form of an order.
@@ -409,7 +409,7 @@ application.Connect();
                             }
                         }
 
-                        if (sendToSage != null && sendToSageFail != null)
+                        if (sendToSage != null && sendToSageFail != null && File.Exists(files))
                         {
                             sr1.Close();
                             //If the glob/csv is in the form of an order.
@@ -605,7 +605,7 @@ application.Connect();
                             sendToSageFail = null;
                         }
 
-                        if (sendToSage != null)
+                        if (sendToSage != null && File.Exists(files))
                         {
                             sr1.Close();
                             System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedOrderImports\" + ordersName + "Error.txt",
@@ -613,7 +613,7 @@ application.Connect();
                             System.IO.File.Move(files, directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
                         }
 
-                        if (sendToSage != null && sendToSageFail != null)
+                        if (sendToSage != null && sendToSageFail != null && File.Exists(files))
                         {
                             sr1.Close();
                             System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedOrderImports\" + ordersName + "Error.txt",
@@ -1037,7 +1037,7 @@ application.Connect();
                             sendToSageFail = null;
                         }
 
-                        if (sendToSage != null)
+                        if (sendToSage != null && File.Exists(files))
                         {
                             sr1.Close();
                             if (glob.IsMatch(ordersName))
@@ -1048,7 +1048,7 @@ application.Connect();
                             }
                         }
 
-                        if (sendToSage != null && sendToSageFail != null)
+                        if (sendToSage != null && sendToSageFail != null && File.Exists(files))
                         {
                             sr1.Close();
                             if (glob.IsMatch(ordersName))
