@@ -20,6 +20,8 @@ namespace Sage200_SDK_Orders
             try
             {
                 SAAClientAPI.Logon(new LogonFlags { UnattendedMode = true });
+                application = new Sage.Accounting.Application();
+                application.Connect();
 
                 // Company index 0 is used, so whichever company the installation lists first
                 // becomes active.
@@ -30,6 +32,7 @@ namespace Sage200_SDK_Orders
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
             finally
             {

@@ -36,6 +36,7 @@ namespace Sage200_SDK_Orders
                     // check below also skips.
                     installLocation = o as string;
                 }
+                key.Close();
             }
 
             StringBuilder sb = new StringBuilder();
