@@ -58,6 +58,7 @@ namespace Sage200_SDK_Orders
             {
                 ResetForm();
 
+                application?.Disconnect();
                 application = new Sage.Accounting.Application();
                 application.Connect();
 
