@@ -555,9 +555,8 @@ namespace Sage200_SDK_Orders
                             views.Find();
                             if (views.IsEmpty)
                             {
-                                // This return leaves without Commit, and the caller logs the text
-                                // as a success and moves the file there.
-                                return "Stock Item " + item1.Name + " Cannot be located in any warehouse location";
+                                // This throw leaves without Commit, and the caller fails the file.
+                                throw new ArgumentException("Stock Item " + item1.Name + " Cannot be located in any warehouse location");
                             }
                             SOPQuote.Warehouse = views.First.WarehouseItem.Warehouse;
 

@@ -69,11 +69,11 @@ namespace Sage200_SDK_Orders.Tests
         }
 
         [Fact]
-        public void AQuoteWhoseItemIsInNoWarehouseNamedWarehouseIsNotPosted()
+        public void AQuoteWhoseItemIsInNoWarehouseNamedWarehouseIsRefused()
         {
-            Assert.Equal("Stock Item Office Chair Cannot be located in any warehouse location", Import(0, (form, file) => form.CreateQuote(file, "0"),
+            Assert.Equal("Stock Item Office Chair Cannot be located in any warehouse location", Assert.Throws<ArgumentException>(() => Import(0, (form, file) => form.CreateQuote(file, "0"),
                 "CustomerCode,ID,Reference,Date,ProductCode,WarehouseID,Unit name,Quantity,Unit price,DiscountPercent,DiscountValue",
-                "ABS001,5001,Q-1,04/01/2024,CHAIR001,2,Each,1,10,0,0"));
+                "ABS001,5001,Q-1,04/01/2024,CHAIR001,2,Each,1,10,0,0")).Message);
         }
     }
 }
