@@ -773,10 +773,8 @@ application.Connect();
 
                         var fileEntries = Directory.GetFiles(directoryLoc + @"\Exports");
 
-                        // The scan needs lower-case "credit" in the name, while the loop pattern
-                        // below also accepts "Credit". A folder holding only "Credit_01.csv" ends
-                        // the run with exit code 1 before that file is seen.
-                        Glob pattern = Glob.Parse("*credit*.csv");
+                        // The scan uses the loop's pattern below, so "Credit_01.csv" is found too.
+                        Glob pattern = Glob.Parse("*redit*.csv");
 
                         //flag to determine if csv file exists and if there is a need to connect to pastel.
                         bool csvExist = false;

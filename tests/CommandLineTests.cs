@@ -85,18 +85,18 @@ namespace Sage200_SDK_Orders.Tests
         public void CreditsPostSalesReturnsIntoTheCompanyAtCompanyId()
         {
             var folder = new ImportFolder();
-            folder.Add("credit_01.csv", ImportFolder.CreditHeader, "ABS001,7001,CR-1,05/02/2024,BOARD001,2,Each,1,10,0,0");
-            folder.Add("credit_02.csv", "CustomerCode,ID,Reference,Date,WarehouseID", "ABS001,7002,CR-2,05/02/2024,1");
+            folder.Add("Credit_01.csv", ImportFolder.CreditHeader, "ABS001,7001,CR-1,05/02/2024,BOARD001,2,Each,1,10,0,0");
+            folder.Add("Credit_02.csv", "CustomerCode,ID,Reference,Date,WarehouseID", "ABS001,7002,CR-2,05/02/2024,1");
 
             Assert.Equal(0, folder.Run("/credits"));
 
-            Assert.True(File.Exists(folder.Result("SuccessfulCreditNoteImports", "credit_01.csv")));
-            string results = folder.Read("SuccessfulCreditNoteImports", "credit_01.csvResults.txt");
+            Assert.True(File.Exists(folder.Result("SuccessfulCreditNoteImports", "Credit_01.csv")));
+            string results = folder.Read("SuccessfulCreditNoteImports", "Credit_01.csvResults.txt");
             Assert.Contains("Sales return 7001", results);
             Assert.Contains("Customer: ABS001 ABS Garages Ltd", results);
             Assert.Contains("warehouse Showroom", results);
-            Assert.True(File.Exists(folder.Result("FailedCreditNoteImports", "credit_02.csv")));
-            Assert.Contains("Product Code field not present in input file.", folder.Read("FailedCreditNoteImports", "credit_02.csvError.txt"));
+            Assert.True(File.Exists(folder.Result("FailedCreditNoteImports", "Credit_02.csv")));
+            Assert.Contains("Product Code field not present in input file.", folder.Read("FailedCreditNoteImports", "Credit_02.csvError.txt"));
         }
 
         [Fact]
