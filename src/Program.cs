@@ -605,7 +605,7 @@ application.Connect();
                             sendToSageFail = null;
                         }
 
-                        if (sendToSage != null && File.Exists(files))
+                        if (sendToSage != null && File.Exists(files) && glob.IsMatch(ordersName))
                         {
                             sr1.Close();
                             System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedOrderImports\" + ordersName + "Error.txt",
@@ -613,7 +613,7 @@ application.Connect();
                             System.IO.File.Move(files, directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
                         }
 
-                        if (sendToSage != null && sendToSageFail != null && File.Exists(files))
+                        if (sendToSage != null && sendToSageFail != null && File.Exists(files) && glob.IsMatch(ordersName))
                         {
                             sr1.Close();
                             System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedOrderImports\" + ordersName + "Error.txt",

@@ -143,7 +143,7 @@ namespace Sage200_SDK_Orders.Tests
         [InlineData("/ordersv2", "order", "FailedOrderImports")]
         [InlineData("/orderswithcarriercharge", "order", "FailedOrderImports")]
         [InlineData("/creditsv2", "credit", "FailedCreditNoteImports")]
-        public void FailedFilesBeforeAnySuccessAreEachMovedOnce(string command, string name, string failed)
+        public void FailedFilesBeforeAnySuccessAreEachMovedOnceAndOtherFilesStay(string command, string name, string failed)
         {
             var folder = new ImportFolder();
             folder.Add(name + "_01.csv", "ID,Reference", "1,A");
@@ -153,9 +153,12 @@ namespace Sage200_SDK_Orders.Tests
 
             foreach (string file in new[] { name + "_01.csv", name + "_02.csv" })
             {
+            folder.Add("Quote_01.csv", "ID,Reference", "3,C");
                 Assert.True(File.Exists(folder.Result(failed, file)));
                 Assert.Contains("Customer Code field not present in input file.", folder.Read(failed, file + "Error.txt"));
             }
+            Assert.True(File.Exists(folder.Export("Quote_01.csv")));
+
         }
     }
 }

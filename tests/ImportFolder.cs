@@ -29,7 +29,20 @@ namespace Sage200_SDK_Orders.Tests
 
         public void Add(string name, params string[] rows)
         {
-            File.WriteAllText(Path.Combine(DirectoryLoc + @"\Exports", name), string.Join("\n", rows) + "\n");
+            File.WriteAllText(Export(name), string.Join("\n", rows) + "\n");
+        }
+
+        /// <summary>A file in Exports.</summary>
+        public string Export(string name)
+        {
+            return Path.Combine(DirectoryLoc + @"\Exports", name);
+        }
+
+        /// <summary>A file that an earlier run left in one of the result folders.</summary>
+        public void AddResult(string folder, string name, string text)
+        {
+            Directory.CreateDirectory(DirectoryLoc + @"\Exports\" + folder);
+            File.WriteAllText(Result(folder, name), text);
         }
 
         /// <summary>A file in one of the result folders, named as the program names it.</summary>
