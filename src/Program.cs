@@ -320,10 +320,11 @@ application.Connect();
                         if (arrayIndex == -1)
                         {
                             // An unknown or empty companyName falls back to the first company, and
-                            // the log line below still reports a successful logon to it. With no
-                            // companies at all this throws and is caught below.
+                            // the log says so. With no companies at all this throws and is caught
+                            // below.
                             application.ActiveCompany = application.Companies[0];
                         }
+                            File.AppendAllText(directoryLoc + @"\logging.txt", "Company Name Not Found. Ensure Company name is exactly as available in Sage. Connected to first Company instead.\n");
 
                         var sb = new StringBuilder();
                         sb.Append("Successfully logged on to " + application.ActiveCompany.Name);
@@ -549,6 +550,7 @@ application.Connect();
                         }
 
                         var sb = new StringBuilder();
+                            File.AppendAllText(directoryLoc + @"\logging.txt", "Company Name Not Found. Ensure Company name is exactly as available in Sage. Connected to first Company instead.\n");
                         sb.Append("Successfully logged on to " + application.ActiveCompany.Name);
                         
                     }
@@ -976,6 +978,7 @@ application.Connect();
                         sb.Append("Successfully logged on to " + application.ActiveCompany.Name);
                         File.AppendAllText(directoryLoc + @"\logging.txt", "Successfully logged on to " + application.ActiveCompany.Name + ".\n");
 
+                            File.AppendAllText(directoryLoc + @"\logging.txt", "Company Name Not Found. Ensure Company name is exactly as available in Sage. Connected to first Company instead.\n");
                     }
                     catch (Exception e)
                     {

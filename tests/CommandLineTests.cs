@@ -113,15 +113,20 @@ namespace Sage200_SDK_Orders.Tests
             Assert.Contains("Successfully logged on to Northwind Wholesale Ltd.", File.ReadAllText(folder.DirectoryLoc + @"\logging.txt"));
         }
 
-        [Fact]
-        public void AnUnknownCompanyNameFallsBackToTheFirstCompany()
+        [Theory]
+        [InlineData("/ordersv2", "Order_01.csv", "SuccessfulOrderImports")]
+        [InlineData("/orderswithcarriercharge", "Order_01.csv", "SuccessfulOrderImports")]
+        [InlineData("/creditsv2", "credit_01.csv", "SuccessfulCreditNoteImports")]
+        public void AnUnknownCompanyNameFallsBackToTheFirstCompanyAndIsLogged(string command, string name, string successful)
         {
             var folder = new ImportFolder();
-            folder.Add("Order_01.csv", ImportFolder.OrderHeader, "ABS001,1001,PO-77,03/15/2024,03/20/2024,BOARD001,1,Each,2,10,0,0");
+            folder.Add(name, ImportFolder.OrderHeader, "ABS001,1001,PO-77,03/15/2024,03/20/2024,BOARD001,1,Each,2,10,0,0");
 
-            Assert.Equal(0, folder.Run("/ordersv2", "No Such Company Ltd"));
+            Assert.Equal(0, folder.Run(command, "No Such Company Ltd"));
 
-            Assert.Contains("Customer: ABS001 ABS Garages Ltd", folder.Read("SuccessfulOrderImports", "Order_01.csvResults.txt"));
+            Assert.Contains("Customer: ABS001 ABS Garages Ltd", folder.Read(successful, name + "Results.txt"));
+            Assert.Contains("Company Name Not Found. Ensure Company name is exactly as available in Sage. Connected to first Company instead.",
+                File.ReadAllText(folder.DirectoryLoc + @"\logging.txt"));
         }
 
         [Theory]
