@@ -171,13 +171,12 @@ namespace Sage200_SDK_Orders
             foreach (string f in files)
             {
                 Console.WriteLine("########################################");
-                // Every file, matching or not, is opened; only matching files are closed in the
-                // branches below.
-                StreamReader file = new StreamReader(f);
                 string currentFile = Path.GetFileName(f);
                 Console.WriteLine(glob.IsMatch(currentFile));
                 if (glob.IsMatch(currentFile))
                 {
+                    // Only matching files are opened; the branches below close them.
+                    StreamReader file = new StreamReader(f);
                     try
                     {
                         string orderResults = CreateOrder(file, allowZeroStock);
@@ -189,8 +188,9 @@ namespace Sage200_SDK_Orders
                         // gives "order1.csvResults.txt".
                         System.IO.File.WriteAllText(applicationExportLoc + @"\Exports\SuccessfulOrderImports\" + currentFile + "Results.txt", orderResults);
                         
-                        // File.Move throws if a file of the same name is already in the target
-                        // folder, so re-importing a name fails here.
+                        // File.Move never overwrites, so a file of the same name already in the
+                        // target folder is deleted first, as WriteAllText replaces its results.
+                        System.IO.File.Delete(applicationExportLoc + @"\Exports\SuccessfulOrderImports\" + currentFile);
                         System.IO.File.Move(f, applicationExportLoc + @"\Exports\SuccessfulOrderImports\" + currentFile);
 
                     }
@@ -201,6 +201,7 @@ namespace Sage200_SDK_Orders
                         // log; only the message is shown to the user.
                         System.IO.File.WriteAllText(applicationExportLoc + @"\Exports\FailedOrderImports\" + currentFile + "Error.txt", mes.ToString());
 
+                        System.IO.File.Delete(applicationExportLoc + @"\Exports\FailedOrderImports\" + currentFile);
                         System.IO.File.Move(f, applicationExportLoc + @"\Exports\FailedOrderImports\" + currentFile);
 
 
@@ -250,11 +251,11 @@ namespace Sage200_SDK_Orders
 
             foreach (string f in files)
             {
-                StreamReader file = new StreamReader(f);
                 string currentFile = Path.GetFileName(f);
                 Console.WriteLine(glob.IsMatch(currentFile));
                 if (glob.IsMatch(currentFile))
                 {
+                    StreamReader file = new StreamReader(f);
                     try
                     {
                         // Each file is handled on its own, so one failed quote does not stop the
@@ -264,6 +265,7 @@ namespace Sage200_SDK_Orders
                         file.Close();
                         System.IO.File.WriteAllText(applicationExportLoc + @"\Exports\SuccessfulQuoteImports\" + currentFile + "Results.txt", orderResults);
 
+                        System.IO.File.Delete(applicationExportLoc + @"\Exports\SuccessfulQuoteImports\" + currentFile);
                         System.IO.File.Move(f, applicationExportLoc + @"\Exports\SuccessfulQuoteImports\" + currentFile);
 
                     }
@@ -272,6 +274,7 @@ namespace Sage200_SDK_Orders
                         file.Close();
                         System.IO.File.WriteAllText(applicationExportLoc + @"\Exports\FailedQuoteImports\" + currentFile + "Error.txt", mes.ToString());
 
+                        System.IO.File.Delete(applicationExportLoc + @"\Exports\FailedQuoteImports\" + currentFile);
                         System.IO.File.Move(f, applicationExportLoc + @"\Exports\FailedQuoteImports\" + currentFile);
 
 
@@ -742,11 +745,11 @@ namespace Sage200_SDK_Orders
 
             foreach (string f in files)
             {
-                StreamReader file = new StreamReader(f);
                 string currentFile = Path.GetFileName(f);
                 Console.WriteLine(glob.IsMatch(currentFile));
                 if (glob.IsMatch(currentFile))
                 {
+                    StreamReader file = new StreamReader(f);
                     try
                     {
                         string orderResults = CreateCredit(file, allowZeroStock);
@@ -754,6 +757,7 @@ namespace Sage200_SDK_Orders
                         file.Close();
                         System.IO.File.WriteAllText(applicationExportLoc + @"\Exports\SuccessfulCreditNoteImports\" + currentFile + "Results.txt", orderResults);
 
+                        System.IO.File.Delete(applicationExportLoc + @"\Exports\SuccessfulCreditNoteImports\" + currentFile);
                         System.IO.File.Move(f, applicationExportLoc + @"\Exports\SuccessfulCreditNoteImports\" + currentFile);
 
                     }
@@ -761,6 +765,7 @@ namespace Sage200_SDK_Orders
                     {
                         file.Close();
                         System.IO.File.WriteAllText(applicationExportLoc + @"\Exports\FailedCreditNoteImports\" + currentFile + "Error.txt", mes.ToString());
+                        System.IO.File.Delete(applicationExportLoc + @"\Exports\FailedCreditNoteImports\" + currentFile);
                         System.IO.File.Move(f, applicationExportLoc + @"\Exports\FailedCreditNoteImports\" + currentFile);
 
 

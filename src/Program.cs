@@ -151,12 +151,11 @@ application.Connect();
 
                     foreach (string files in fileEntriesOrders)
                     {
-                        StreamReader sr1 = new StreamReader(files);
-
                         string ordersString = Path.GetFileName(files);
                         
                         if (glob.IsMatch(ordersString))
                         {
+                            StreamReader sr1 = new StreamReader(files);
                             try
                             {
                                 // The third argument is the carrier flag. /orders and /ordersv2
@@ -171,9 +170,10 @@ application.Connect();
                                 // "SalesOrder_01.csv" gives "SalesOrder_01.csvResults.txt", and a
                                 // failure gives "SalesOrder_01.csvError.txt".
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersString + "Results.txt", results);
-                                // File.Move never overwrites. If a file of the same name already
-                                // sits in SuccessfulOrderImports, it throws and the catch below
-                                // handles the file as failed.
+                                // File.Move never overwrites, so a file of the same name already
+                                // in SuccessfulOrderImports is deleted first, as WriteAllText
+                                // replaces its note.
+                                System.IO.File.Delete(directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersString);
                                 System.IO.File.Move(files, directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersString);
                             }
                             catch (Exception e)
@@ -192,6 +192,7 @@ application.Connect();
                                     e.HelpLink?.ToString() + "\n" +
                                     e.Data.ToString());
 
+                                System.IO.File.Delete(directoryLoc + @"\Exports\FailedOrderImports\" + ordersString);
                                 System.IO.File.Move(files, directoryLoc + @"\Exports\FailedOrderImports\" + ordersString);
                                 
                             }
@@ -323,8 +324,8 @@ application.Connect();
                             // the log says so. With no companies at all this throws and is caught
                             // below.
                             application.ActiveCompany = application.Companies[0];
-                        }
                             File.AppendAllText(directoryLoc + @"\logging.txt", "Company Name Not Found. Ensure Company name is exactly as available in Sage. Connected to first Company instead.\n");
+                        }
 
                         var sb = new StringBuilder();
                         sb.Append("Successfully logged on to " + application.ActiveCompany.Name);
@@ -378,6 +379,7 @@ application.Connect();
                                 //write result to a .txt file
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersName + "Results.txt", results);
                                 //move the .csv file to show it was imported, successfully.
+                                System.IO.File.Delete(directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersName);
                                 System.IO.File.Move(files, directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersName);
                                 System.IO.File.AppendAllText(directoryLoc + @"\logging.txt", "Order successfully loaded: " + results);
                                 sendToSage = null;
@@ -391,6 +393,7 @@ application.Connect();
                             // FailedOrderImports.
                             System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedOrderImports\" + ordersName + "Error.txt", e.ToString());
                             //move the .csv file to show it was rejected.
+                            System.IO.File.Delete(directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
                             System.IO.File.Move(files, directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
 
                             System.IO.File.AppendAllText(directoryLoc + @"\logging.txt", "Order failed to import: " + e.Message);
@@ -547,10 +550,10 @@ application.Connect();
                         if (arrayIndex == -1)
                         {
                             application.ActiveCompany = application.Companies[0];
+                            File.AppendAllText(directoryLoc + @"\logging.txt", "Company Name Not Found. Ensure Company name is exactly as available in Sage. Connected to first Company instead.\n");
                         }
 
                         var sb = new StringBuilder();
-                            File.AppendAllText(directoryLoc + @"\logging.txt", "Company Name Not Found. Ensure Company name is exactly as available in Sage. Connected to first Company instead.\n");
                         sb.Append("Successfully logged on to " + application.ActiveCompany.Name);
                         
                     }
@@ -590,6 +593,7 @@ application.Connect();
                                 //write result to a .txt file
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersName + "Results.txt", results);
                                 //move the .csv file to show it was imported, successfully.
+                                System.IO.File.Delete(directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersName);
                                 System.IO.File.Move(files, directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersName);
                                 sendToSage = null;
                             }
@@ -600,6 +604,7 @@ application.Connect();
                             sr1.Close();
                             System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedOrderImports\" + ordersName + "Error.txt", e.ToString());
                             //move the .csv file to show it was rejected.
+                            System.IO.File.Delete(directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
                             System.IO.File.Move(files, directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
                             System.Console.WriteLine(e.Message);
 
@@ -725,13 +730,11 @@ application.Connect();
                         // Printed once for every file in Exports, matching or not.
                         System.Console.WriteLine("########################################");
 
-                        StreamReader sr2 = new StreamReader(files);
-                        
-
                         string quotesString = Path.GetFileName(files);
 
                         if (glob.IsMatch(quotesString))
                         {
+                            StreamReader sr2 = new StreamReader(files);
                             try
                             {
                                 // CreateQuote takes no carrier flag. Success and failure notes
@@ -741,12 +744,14 @@ application.Connect();
                                 sr2.Close();
 
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\SuccessfulQuoteImports\" + quotesString + "Results.txt", results);
+                                System.IO.File.Delete(directoryLoc + @"\Exports\SuccessfulQuoteImports\" + quotesString);
                                 System.IO.File.Move(files, directoryLoc + @"\Exports\SuccessfulQuoteImports\" + quotesString);
                             }
                             catch (Exception e)
                             {
                                 sr2.Close();
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedQuoteImports\" + quotesString + "Error.txt", e.ToString());
+                                System.IO.File.Delete(directoryLoc + @"\Exports\FailedQuoteImports\" + quotesString);
                                 System.IO.File.Move(files, directoryLoc + @"\Exports\FailedQuoteImports\" + quotesString);
                             }
                         }
@@ -844,12 +849,11 @@ application.Connect();
 
                     foreach (string files in fileEntriesCredits)
                     {
-                        StreamReader sr3 = new StreamReader(files);
-
                         string creditsString = Path.GetFileName(files);
 
                         if (glob.IsMatch(creditsString))
                         {
+                            StreamReader sr3 = new StreamReader(files);
                             try
                             {
                                 // CreateCredit takes no carrier flag.
@@ -858,6 +862,7 @@ application.Connect();
                                 sr3.Close();
 
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\SuccessfulCreditNoteImports\" + creditsString + "Results.txt", results);
+                                System.IO.File.Delete(directoryLoc + @"\Exports\SuccessfulCreditNoteImports\" + creditsString);
                                 System.IO.File.Move(files, directoryLoc + @"\Exports\SuccessfulCreditNoteImports\" + creditsString);
                             }
                             catch (Exception e)
@@ -865,6 +870,7 @@ application.Connect();
                                 sr3.Close();
 
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedCreditNoteImports\" + creditsString + "Error.txt", e.ToString());
+                                System.IO.File.Delete(directoryLoc + @"\Exports\FailedCreditNoteImports\" + creditsString);
                                 System.IO.File.Move(files, directoryLoc + @"\Exports\FailedCreditNoteImports\" + creditsString);
                             }
                         }
@@ -972,13 +978,13 @@ application.Connect();
                         if (arrayIndex == -1)
                         {
                             application.ActiveCompany = application.Companies[0];
+                            File.AppendAllText(directoryLoc + @"\logging.txt", "Company Name Not Found. Ensure Company name is exactly as available in Sage. Connected to first Company instead.\n");
                         }
 
                         var sb = new StringBuilder();
                         sb.Append("Successfully logged on to " + application.ActiveCompany.Name);
                         File.AppendAllText(directoryLoc + @"\logging.txt", "Successfully logged on to " + application.ActiveCompany.Name + ".\n");
 
-                            File.AppendAllText(directoryLoc + @"\logging.txt", "Company Name Not Found. Ensure Company name is exactly as available in Sage. Connected to first Company instead.\n");
                     }
                     catch (Exception e)
                     {
@@ -1021,6 +1027,7 @@ application.Connect();
                                 //write result to a .txt file
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\SuccessfulCreditNoteImports\" + ordersName + "Results.txt", results);
                                 //move the .csv file to show it was imported, successfully.
+                                System.IO.File.Delete(directoryLoc + @"\Exports\SuccessfulCreditNoteImports\" + ordersName);
                                 System.IO.File.Move(files, directoryLoc + @"\Exports\SuccessfulCreditNoteImports\" + ordersName);
                                 File.AppendAllText(directoryLoc + @"\logging.txt", "Credit successfully loaded: " + results);
                                 sendToSage = null;
@@ -1032,6 +1039,7 @@ application.Connect();
                             sr1.Close();
                             
                             System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedCreditNoteImports\" + ordersName + "Error.txt", e.ToString());
+                            System.IO.File.Delete(directoryLoc + @"\Exports\FailedCreditNoteImports\" + ordersName);
                             System.IO.File.Move(files, directoryLoc + @"\Exports\FailedCreditNoteImports\" + ordersName);
                             File.AppendAllText(directoryLoc + @"\logging.txt", "Credit failed to import: " + e.Message);
                             ordersString = e.Message;

@@ -153,17 +153,38 @@ namespace Sage200_SDK_Orders.Tests
             var folder = new ImportFolder();
             folder.Add(name + "_01.csv", "ID,Reference", "1,A");
             folder.Add(name + "_02.csv", "ID,Reference", "2,B");
+            folder.Add("Quote_01.csv", "ID,Reference", "3,C");
 
             Assert.Equal(0, folder.Run(command));
 
+            Assert.True(File.Exists(folder.Export("Quote_01.csv")));
+
             foreach (string file in new[] { name + "_01.csv", name + "_02.csv" })
             {
-            folder.Add("Quote_01.csv", "ID,Reference", "3,C");
                 Assert.True(File.Exists(folder.Result(failed, file)));
                 Assert.Contains("Customer Code field not present in input file.", folder.Read(failed, file + "Error.txt"));
             }
-            Assert.True(File.Exists(folder.Export("Quote_01.csv")));
+        }
 
+        [Theory]
+        [InlineData("/orders", "order", "Order")]
+        [InlineData("/ordersv2", "order", "Order")]
+        [InlineData("/orderswithcarriercharge", "order", "Order")]
+        [InlineData("/quotes", "quote", "Quote")]
+        [InlineData("/credits", "credit", "CreditNote")]
+        [InlineData("/creditsv2", "credit", "CreditNote")]
+        public void AFileNamedAsOneFromAnEarlierRunReplacesIt(string command, string name, string kind)
+        {
+            var folder = new ImportFolder();
+            folder.Add(name + "_01.csv", ImportFolder.OrderHeader, "ABS001,1001,PO-77,03/15/2024,03/20/2024,BOARD001,1,Each,2,10,0,0");
+            folder.Add(name + "_02.csv", "ID,Reference", "2,B");
+            folder.AddResult("Successful" + kind + "Imports", name + "_01.csv", "earlier");
+            folder.AddResult("Failed" + kind + "Imports", name + "_02.csv", "earlier");
+
+            Assert.Equal(0, folder.Run(command));
+
+            Assert.StartsWith("CustomerCode", folder.Read("Successful" + kind + "Imports", name + "_01.csv"));
+            Assert.StartsWith("ID,Reference", folder.Read("Failed" + kind + "Imports", name + "_02.csv"));
         }
     }
 }

@@ -146,5 +146,32 @@ namespace Sage200_SDK_Orders.Tests
 
             Assert.True(File.Exists(folder.Result("FailedOrderImports", "Order_01.csv")));
         }
+
+        [Theory]
+        [InlineData("buttonPost", "order", "Order", "Quote_01.csv")]
+        [InlineData("buttonQuotes", "quote", "Quote", "credit_01.csv")]
+        [InlineData("buttonCredits", "credit", "CreditNote", "order_01.csv")]
+        public void APostReplacesFilesNamedAsOnesFromAnEarlierPostAndLeavesNoOtherFileOpen(string button, string name, string kind, string other)
+        {
+            var folder = new ImportFolder();
+            folder.Add(name + "_01.csv", ImportFolder.OrderHeader, "ABS001,1001,PO-77,03/15/2024,03/20/2024,BOARD001,1,Each,2,10,0,0");
+            folder.Add(name + "_02.csv", "ID,Reference", "2,B");
+            folder.Add(other, "ID,Reference", "3,C");
+            folder.AddResult("Successful" + kind + "Imports", name + "_01.csv", "earlier");
+            folder.AddResult("Failed" + kind + "Imports", name + "_02.csv", "earlier");
+            using (Form1 form = ShowForm())
+            {
+                Click(form, "buttonConnect", folder);
+
+                Assert.Equal(new[] { "Customer Code field not present in input file." }, Click(form, button, folder));
+            }
+
+            Assert.StartsWith("CustomerCode", folder.Read("Successful" + kind + "Imports", name + "_01.csv"));
+            Assert.StartsWith("ID,Reference", folder.Read("Failed" + kind + "Imports", name + "_02.csv"));
+            // Another button's file is not held open, so that button can move it.
+            using (new FileStream(folder.Export(other), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+            }
+        }
     }
 }
