@@ -97,17 +97,16 @@ namespace Sage200_SDK_Orders
                     MessageBox.Show("List of company names: " + compName);
                 }
 
-                // The match is exact and case-sensitive, despite the variable's name; "Acme" does
-                // not match "ACME".
-                int indexOfIgnoreCase = Array.IndexOf(compNames.ToArray(), companyName);
-                if (indexOfIgnoreCase != -1)
+                // The match is exact and case-sensitive; "Acme" does not match "ACME".
+                int companyIndex = Array.IndexOf(compNames.ToArray(), companyName);
+                if (companyIndex != -1)
                 {
                     // This index is valid only while Companies keeps the same order as during the
                     // loop above.
-                    application.ActiveCompany = application.Companies[indexOfIgnoreCase];
-                    MessageBox.Show("Company Name Found: " + compNames[indexOfIgnoreCase]);
+                    application.ActiveCompany = application.Companies[companyIndex];
+                    MessageBox.Show("Company Name Found: " + compNames[companyIndex]);
                 }
-                if (indexOfIgnoreCase == -1)
+                if (companyIndex == -1)
                 {
                     // With no match the first company is used, so later imports go to it and only
                     // this message tells the user.
@@ -611,11 +610,11 @@ namespace Sage200_SDK_Orders
             // Same layout as CreateOrder, but builds one sales return per file with no comment
             // line.
             CreditNote credits = new CreditNote();
-            var reader = new Sage.Accounting.SOP.SOPReturn();
+            var sopReturn = new Sage.Accounting.SOP.SOPReturn();
             var ledger = Sage.Accounting.SOP.SOPLedger.CreateNew();
 
             // The return uses the order entry type, as the sales order does.
-            reader.EntryType = Sage.Accounting.SOP.SOPOrderEntryTypeEnum.SOP_EntryTypeEnum_OrderEntry;
+            sopReturn.EntryType = Sage.Accounting.SOP.SOPOrderEntryTypeEnum.SOP_EntryTypeEnum_OrderEntry;
 
             // Index
             int headerIndex = 0;
@@ -633,12 +632,12 @@ namespace Sage200_SDK_Orders
                     string id = csvReader.GetField<string>("ID");
                     string reference = csvReader.GetField<string>("Reference");
                     string date = csvReader.GetField<string>("Date");
-                    credits.SelectCustomer(reader, ledger, customerCode, id, reference, date);
+                    credits.SelectCustomer(sopReturn, ledger, customerCode, id, reference, date);
 
                     //true to override customer warning
-                    if (reader.SOPUserPermission.OverrideCreditHolds)
+                    if (sopReturn.SOPUserPermission.OverrideCreditHolds)
                     {
-                        Sage.Accounting.Application.AllowableWarnings.Add(reader, typeof(Sage.Accounting.Exceptions.Ex20301Exception));
+                        Sage.Accounting.Application.AllowableWarnings.Add(sopReturn, typeof(Sage.Accounting.Exceptions.Ex20301Exception));
                     }
 
                     //can amend the AddressLine1 through to post code.
@@ -653,7 +652,7 @@ namespace Sage200_SDK_Orders
                         string postCode = csvReader.GetField<string>("PostCode");
                         string deliveryContact = csvReader.GetField<string>("Sage200 Delivery Contact");
 
-                        credits.AmendDeliveryAddress(reader, addressLine1, addressLine2, addressLine3, addressLine4, city, county, postCode, deliveryContact);
+                        credits.AmendDeliveryAddress(sopReturn, addressLine1, addressLine2, addressLine3, addressLine4, city, county, postCode, deliveryContact);
                     }
 
                     foreach (string x in headers)
@@ -661,7 +660,7 @@ namespace Sage200_SDK_Orders
                         if (x.ToString().Contains("AnalysisCode"))
                         {
                             string analysis = csvReader.GetField<string>(x.ToString());
-                            credits.AddAnalysisCodes(reader, x.ToString(), analysis);
+                            credits.AddAnalysisCodes(sopReturn, x.ToString(), analysis);
                         }
                     }
 
@@ -694,17 +693,17 @@ namespace Sage200_SDK_Orders
                 }
 
 
-                credits.AddNonTraceableStandardItemLine(reader, ledger, productCode, warehouseId, unitName, quantity, unitPrice, discountPercent, discountValue, zeroStock);
+                credits.AddNonTraceableStandardItemLine(sopReturn, ledger, productCode, warehouseId, unitName, quantity, unitPrice, discountPercent, discountValue, zeroStock);
 
 
             }
 
 
             //final step: after every line combines lines into an order 
-            reader.Confirm(true);
-            reader.Post(true);
+            sopReturn.Confirm(true);
+            sopReturn.Post(true);
 
-            return $"{reader}";
+            return $"{sopReturn}";
         }
 
 

@@ -77,14 +77,14 @@ namespace Sage200_SDK_Orders
                         //flag to determine if csv file exists and if there is a need to connect to pastel.
                         bool csvExist = false;
 
-                        foreach (string files in fileEntries)
+                        foreach (string filePath in fileEntries)
                         {
                             // Every file in Exports, matching or not, is opened and closed once. A
                             // file that cannot be opened throws and ends this try in the catch
                             // below, which skips Connect and company selection.
-                            StreamReader srChecker = new StreamReader(files);
+                            StreamReader srChecker = new StreamReader(filePath);
                             srChecker.Close();
-                            string checkerString = Path.GetFileName(files);
+                            string checkerString = Path.GetFileName(filePath);
                             if (pattern.IsMatch(checkerString))
                             {
                                 csvExist = true;
@@ -149,13 +149,13 @@ application.Connect();
 
                     glob = Glob.Parse("*rder*.csv");
 
-                    foreach (string files in fileEntriesOrders)
+                    foreach (string filePath in fileEntriesOrders)
                     {
-                        string ordersString = Path.GetFileName(files);
+                        string ordersString = Path.GetFileName(filePath);
                         
                         if (glob.IsMatch(ordersString))
                         {
-                            StreamReader sr1 = new StreamReader(files);
+                            StreamReader sr1 = new StreamReader(filePath);
                             try
                             {
                                 // The third argument is the carrier flag. /orders and /ordersv2
@@ -174,7 +174,7 @@ application.Connect();
                                 // in SuccessfulOrderImports is deleted first, as WriteAllText
                                 // replaces its note.
                                 System.IO.File.Delete(directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersString);
-                                System.IO.File.Move(files, directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersString);
+                                System.IO.File.Move(filePath, directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersString);
                             }
                             catch (Exception e)
                             {
@@ -193,7 +193,7 @@ application.Connect();
                                     e.Data.ToString());
 
                                 System.IO.File.Delete(directoryLoc + @"\Exports\FailedOrderImports\" + ordersString);
-                                System.IO.File.Move(files, directoryLoc + @"\Exports\FailedOrderImports\" + ordersString);
+                                System.IO.File.Move(filePath, directoryLoc + @"\Exports\FailedOrderImports\" + ordersString);
                                 
                             }
 
@@ -215,7 +215,7 @@ application.Connect();
                     string directoryLoc = keyValue["directoryLoc"].Value;
                     string allowZeroStock = keyValue["allowZeroStock"].Value;
 
-                    bool carrierCode = false;
+                    bool carrierCharge = false;
 
                     form1.MyResetForm();
                     string companyName = keyValue["companyName"].Value;
@@ -246,9 +246,9 @@ application.Connect();
                         //flag to determine if csv file exists and if there is a need to connect to pastel.
                         bool csvExist = false;
 
-                        foreach (string files in fileEntries)
+                        foreach (string filePath in fileEntries)
                         {
-                            string checkerString = Path.GetFileName(files);
+                            string checkerString = Path.GetFileName(filePath);
 
                             if (pattern.IsMatch(checkerString))
                             {
@@ -353,15 +353,15 @@ application.Connect();
                     glob = Glob.Parse("*rder*");
 
 
-                    foreach (string files in fileEntriesOrders)
+                    foreach (string filePath in fileEntriesOrders)
                     {
                         // Reset for every file so that an error message from an earlier file is
                         // not written into a later file's note.
                         ordersString = "";
 
-                        StreamReader sr1 = new StreamReader(files);
+                        StreamReader sr1 = new StreamReader(filePath);
 
-                        string ordersName = Path.GetFileName(files);
+                        string ordersName = Path.GetFileName(filePath);
 
                         System.IO.File.AppendAllText(directoryLoc + @"\logging.txt", "Processing order: " + ordersName + "\n");
 
@@ -371,7 +371,7 @@ application.Connect();
                             //If the glob/csv is in the form of an order.
                             if (glob.IsMatch(ordersName))
                             {
-                                string results = form1.CreateOrder(sr1, allowZeroStock, carrierCode);
+                                string results = form1.CreateOrder(sr1, allowZeroStock, carrierCharge);
 
                                 // Closed before the move, since an open reader blocks File.Move.
                                 sr1.Close();
@@ -380,7 +380,7 @@ application.Connect();
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersName + "Results.txt", results);
                                 //move the .csv file to show it was imported, successfully.
                                 System.IO.File.Delete(directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersName);
-                                System.IO.File.Move(files, directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersName);
+                                System.IO.File.Move(filePath, directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersName);
                                 System.IO.File.AppendAllText(directoryLoc + @"\logging.txt", "Order successfully loaded: " + results);
                                 sendToSage = null;
                             }
@@ -394,26 +394,26 @@ application.Connect();
                             System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedOrderImports\" + ordersName + "Error.txt", e.ToString());
                             //move the .csv file to show it was rejected.
                             System.IO.File.Delete(directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
-                            System.IO.File.Move(files, directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
+                            System.IO.File.Move(filePath, directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
 
                             System.IO.File.AppendAllText(directoryLoc + @"\logging.txt", "Order failed to import: " + e.Message);
                             ordersString = e.Message;
                             sendToSageFail = null;
                         }
 
-                        if(sendToSage != null && File.Exists(files))
+                        if(sendToSage != null && File.Exists(filePath))
                         {
                             sr1.Close();
                             //If the glob/csv is in the form of an order.
                             if (glob.IsMatch(ordersName))
                             {
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedOrderImports\" + ordersName + "Error.txt", "Order failed to import into Sage. Error message: \n" + ordersString);
-                                System.IO.File.Move(files, directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
+                                System.IO.File.Move(filePath, directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
                                 System.IO.File.AppendAllText(directoryLoc + @"\logging.txt", "Order failed to import: " + ordersString);
                             }
                         }
 
-                        if (sendToSage != null && sendToSageFail != null && File.Exists(files))
+                        if (sendToSage != null && sendToSageFail != null && File.Exists(filePath))
                         {
                             sr1.Close();
                             //If the glob/csv is in the form of an order.
@@ -421,7 +421,7 @@ application.Connect();
                             {
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedOrderImports\" + ordersName + "Error.txt", 
                                     "Order failed to import into Sage. Error message: \n" + ordersString);
-                                System.IO.File.Move(files, directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
+                                System.IO.File.Move(filePath, directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
 
                                 System.IO.File.AppendAllText(directoryLoc + @"\logging.txt", "Order failed to import: " + ordersString);
                             }
@@ -445,7 +445,7 @@ application.Connect();
 
                     // The only import difference from /ordersv2: CreateOrder receives true as its
                     // carrier flag.
-                    bool carrierCode = true;
+                    bool carrierCharge = true;
 
                     form1.MyResetForm();
                     string companyName = keyValue["companyName"].Value;
@@ -472,9 +472,9 @@ application.Connect();
                         //flag to determine if csv file exists and if there is a need to connect to pastel.
                         bool csvExist = false;
 
-                        foreach (string files in fileEntries)
+                        foreach (string filePath in fileEntries)
                         {
-                            string checkerString = Path.GetFileName(files);
+                            string checkerString = Path.GetFileName(filePath);
 
                             if (pattern.IsMatch(checkerString))
                             {
@@ -571,11 +571,11 @@ application.Connect();
                     glob = Glob.Parse("*rder*");
 
 
-                    foreach (string files in fileEntriesOrders)
+                    foreach (string filePath in fileEntriesOrders)
                     {
-                        StreamReader sr1 = new StreamReader(files);
+                        StreamReader sr1 = new StreamReader(filePath);
 
-                        string ordersName = Path.GetFileName(files);
+                        string ordersName = Path.GetFileName(filePath);
                         
                         try
                         {
@@ -583,7 +583,7 @@ application.Connect();
                             //If the glob/csv is in the form of an order.
                             if (glob.IsMatch(ordersName))
                             {
-                                string results = form1.CreateOrder(sr1, allowZeroStock, carrierCode);
+                                string results = form1.CreateOrder(sr1, allowZeroStock, carrierCharge);
                                 // Results also go to standard output here, so a caller capturing
                                 // the console sees them.
                                 System.Console.WriteLine(results);
@@ -594,7 +594,7 @@ application.Connect();
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersName + "Results.txt", results);
                                 //move the .csv file to show it was imported, successfully.
                                 System.IO.File.Delete(directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersName);
-                                System.IO.File.Move(files, directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersName);
+                                System.IO.File.Move(filePath, directoryLoc + @"\Exports\SuccessfulOrderImports\" + ordersName);
                                 sendToSage = null;
                             }
                         }
@@ -605,27 +605,27 @@ application.Connect();
                             System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedOrderImports\" + ordersName + "Error.txt", e.ToString());
                             //move the .csv file to show it was rejected.
                             System.IO.File.Delete(directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
-                            System.IO.File.Move(files, directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
+                            System.IO.File.Move(filePath, directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
                             System.Console.WriteLine(e.Message);
 
                             System.IO.File.AppendAllText(directoryLoc + @"\logging.txt", e.Message);
                             sendToSageFail = null;
                         }
 
-                        if (sendToSage != null && File.Exists(files) && glob.IsMatch(ordersName))
+                        if (sendToSage != null && File.Exists(filePath) && glob.IsMatch(ordersName))
                         {
                             sr1.Close();
                             System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedOrderImports\" + ordersName + "Error.txt",
                                 "Order failed to submit, Common Reasons: Incorrect CustomerCode or ProductCode does not exist. Please review and resubmit.");
-                            System.IO.File.Move(files, directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
+                            System.IO.File.Move(filePath, directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
                         }
 
-                        if (sendToSage != null && sendToSageFail != null && File.Exists(files) && glob.IsMatch(ordersName))
+                        if (sendToSage != null && sendToSageFail != null && File.Exists(filePath) && glob.IsMatch(ordersName))
                         {
                             sr1.Close();
                             System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedOrderImports\" + ordersName + "Error.txt",
                                 "Order failed to submit, Common Reasons: Incorrect CustomerCode or ProductCode does not exist. Please review and resubmit.");
-                            System.IO.File.Move(files, directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
+                            System.IO.File.Move(filePath, directoryLoc + @"\Exports\FailedOrderImports\" + ordersName);
                         }
                     }
 
@@ -663,13 +663,13 @@ application.Connect();
                         ///flag to determine if csv file exists and if there is a need to connect to pastel.
                         bool csvExist = false;
 
-                        foreach (string files in fileEntries)
+                        foreach (string filePath in fileEntries)
                         {
                             // As in /orders, every file is opened once. One that cannot be opened
                             // skips the connection via the catch below.
-                            StreamReader srChecker = new StreamReader(files);
+                            StreamReader srChecker = new StreamReader(filePath);
                             srChecker.Close();
-                            string checkerString = Path.GetFileName(files);
+                            string checkerString = Path.GetFileName(filePath);
 
                             if (pattern.IsMatch(checkerString))
                             {
@@ -725,16 +725,16 @@ application.Connect();
 
                     glob = Glob.Parse("*uote*.csv");
 
-                    foreach (string files in fileEntriesQuote)
+                    foreach (string filePath in fileEntriesQuote)
                     {
                         // Printed once for every file in Exports, matching or not.
                         System.Console.WriteLine("########################################");
 
-                        string quotesString = Path.GetFileName(files);
+                        string quotesString = Path.GetFileName(filePath);
 
                         if (glob.IsMatch(quotesString))
                         {
-                            StreamReader sr2 = new StreamReader(files);
+                            StreamReader sr2 = new StreamReader(filePath);
                             try
                             {
                                 // CreateQuote takes no carrier flag. Success and failure notes
@@ -745,14 +745,14 @@ application.Connect();
 
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\SuccessfulQuoteImports\" + quotesString + "Results.txt", results);
                                 System.IO.File.Delete(directoryLoc + @"\Exports\SuccessfulQuoteImports\" + quotesString);
-                                System.IO.File.Move(files, directoryLoc + @"\Exports\SuccessfulQuoteImports\" + quotesString);
+                                System.IO.File.Move(filePath, directoryLoc + @"\Exports\SuccessfulQuoteImports\" + quotesString);
                             }
                             catch (Exception e)
                             {
                                 sr2.Close();
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedQuoteImports\" + quotesString + "Error.txt", e.ToString());
                                 System.IO.File.Delete(directoryLoc + @"\Exports\FailedQuoteImports\" + quotesString);
-                                System.IO.File.Move(files, directoryLoc + @"\Exports\FailedQuoteImports\" + quotesString);
+                                System.IO.File.Move(filePath, directoryLoc + @"\Exports\FailedQuoteImports\" + quotesString);
                             }
                         }
                     }
@@ -786,13 +786,13 @@ application.Connect();
                         //flag to determine if csv file exists and if there is a need to connect to pastel.
                         bool csvExist = false;
 
-                        foreach (string files in fileEntries)
+                        foreach (string filePath in fileEntries)
                         {
                             // As in /orders, every file is opened once. One that cannot be opened
                             // skips the connection via the catch below.
-                            StreamReader srChecker = new StreamReader(files);
+                            StreamReader srChecker = new StreamReader(filePath);
                             srChecker.Close();
-                            string checkerString = Path.GetFileName(files);
+                            string checkerString = Path.GetFileName(filePath);
 
                             if (pattern.IsMatch(checkerString))
                             {
@@ -847,13 +847,13 @@ application.Connect();
                     // or "credit", e.g. "Credit_01.csv".
                     glob = Glob.Parse("*redit*.csv");
 
-                    foreach (string files in fileEntriesCredits)
+                    foreach (string filePath in fileEntriesCredits)
                     {
-                        string creditsString = Path.GetFileName(files);
+                        string creditsString = Path.GetFileName(filePath);
 
                         if (glob.IsMatch(creditsString))
                         {
-                            StreamReader sr3 = new StreamReader(files);
+                            StreamReader sr3 = new StreamReader(filePath);
                             try
                             {
                                 // CreateCredit takes no carrier flag.
@@ -863,7 +863,7 @@ application.Connect();
 
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\SuccessfulCreditNoteImports\" + creditsString + "Results.txt", results);
                                 System.IO.File.Delete(directoryLoc + @"\Exports\SuccessfulCreditNoteImports\" + creditsString);
-                                System.IO.File.Move(files, directoryLoc + @"\Exports\SuccessfulCreditNoteImports\" + creditsString);
+                                System.IO.File.Move(filePath, directoryLoc + @"\Exports\SuccessfulCreditNoteImports\" + creditsString);
                             }
                             catch (Exception e)
                             {
@@ -871,7 +871,7 @@ application.Connect();
 
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedCreditNoteImports\" + creditsString + "Error.txt", e.ToString());
                                 System.IO.File.Delete(directoryLoc + @"\Exports\FailedCreditNoteImports\" + creditsString);
-                                System.IO.File.Move(files, directoryLoc + @"\Exports\FailedCreditNoteImports\" + creditsString);
+                                System.IO.File.Move(filePath, directoryLoc + @"\Exports\FailedCreditNoteImports\" + creditsString);
                             }
                         }
                     }
@@ -915,9 +915,9 @@ application.Connect();
                         //flag to determine if csv file exists and if there is a need to connect to pastel.
                         bool csvExist = false;
 
-                        foreach (string files in fileEntries)
+                        foreach (string filePath in fileEntries)
                         {
-                            string checkerString = Path.GetFileName(files);
+                            string checkerString = Path.GetFileName(filePath);
 
                             if (pattern.IsMatch(checkerString))
                             {
@@ -995,29 +995,29 @@ application.Connect();
                     System.IO.Directory.CreateDirectory(directoryLoc + @"\Exports\SuccessfulCreditNoteImports");
                     System.IO.Directory.CreateDirectory(directoryLoc + @"\Exports\FailedCreditNoteImports");
 
-                    //Set the orders string.
-                    string ordersString = "";
+                    //Set the credits string.
+                    string creditsString = "";
                     //Read the path to the csv files into this file variable.
-                    var fileEntriesOrders = Directory.GetFiles(directoryLoc + @"\Exports");
+                    var fileEntriesCredits = Directory.GetFiles(directoryLoc + @"\Exports");
                     // No ".csv" suffix and lower-case "credit" only: "credit_01.txt" is processed,
                     // "Credit_01.csv" is not.
                     glob = Glob.Parse("*credit*");
 
 
-                    foreach (string files in fileEntriesOrders)
+                    foreach (string filePath in fileEntriesCredits)
                     {
-                        ordersString = "";
+                        creditsString = "";
 
-                        StreamReader sr1 = new StreamReader(files);
+                        StreamReader sr1 = new StreamReader(filePath);
 
-                        string ordersName = Path.GetFileName(files);
+                        string creditsName = Path.GetFileName(filePath);
 
-                        File.AppendAllText(directoryLoc + @"\logging.txt", "Processing credit: " + ordersName + "\n");
+                        File.AppendAllText(directoryLoc + @"\logging.txt", "Processing credit: " + creditsName + "\n");
 
                         try
                         {
                             // Attempt to add an entry into pastel sage 200
-                            if (glob.IsMatch(ordersName))
+                            if (glob.IsMatch(creditsName))
                             {
                                 // CreateCredit takes no carrier flag.
                                 string results = form1.CreateCredit(sr1, allowZeroStock);
@@ -1025,47 +1025,47 @@ application.Connect();
                                 sr1.Close();
 
                                 //write result to a .txt file
-                                System.IO.File.WriteAllText(directoryLoc + @"\Exports\SuccessfulCreditNoteImports\" + ordersName + "Results.txt", results);
+                                System.IO.File.WriteAllText(directoryLoc + @"\Exports\SuccessfulCreditNoteImports\" + creditsName + "Results.txt", results);
                                 //move the .csv file to show it was imported, successfully.
-                                System.IO.File.Delete(directoryLoc + @"\Exports\SuccessfulCreditNoteImports\" + ordersName);
-                                System.IO.File.Move(files, directoryLoc + @"\Exports\SuccessfulCreditNoteImports\" + ordersName);
+                                System.IO.File.Delete(directoryLoc + @"\Exports\SuccessfulCreditNoteImports\" + creditsName);
+                                System.IO.File.Move(filePath, directoryLoc + @"\Exports\SuccessfulCreditNoteImports\" + creditsName);
                                 File.AppendAllText(directoryLoc + @"\logging.txt", "Credit successfully loaded: " + results);
                                 sendToSage = null;
                             }
                         }
                         catch (Exception e)
                         {
-                            //If it parses the orders then it fails on one of the tries to load, this allows a file to be marked as failed instead.
+                            //If it parses the credits then it fails on one of the tries to load, this allows a file to be marked as failed instead.
                             sr1.Close();
                             
-                            System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedCreditNoteImports\" + ordersName + "Error.txt", e.ToString());
-                            System.IO.File.Delete(directoryLoc + @"\Exports\FailedCreditNoteImports\" + ordersName);
-                            System.IO.File.Move(files, directoryLoc + @"\Exports\FailedCreditNoteImports\" + ordersName);
+                            System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedCreditNoteImports\" + creditsName + "Error.txt", e.ToString());
+                            System.IO.File.Delete(directoryLoc + @"\Exports\FailedCreditNoteImports\" + creditsName);
+                            System.IO.File.Move(filePath, directoryLoc + @"\Exports\FailedCreditNoteImports\" + creditsName);
                             File.AppendAllText(directoryLoc + @"\logging.txt", "Credit failed to import: " + e.Message);
-                            ordersString = e.Message;
+                            creditsString = e.Message;
                             sendToSageFail = null;
                         }
 
-                        if (sendToSage != null && File.Exists(files))
+                        if (sendToSage != null && File.Exists(filePath))
                         {
                             sr1.Close();
-                            if (glob.IsMatch(ordersName))
+                            if (glob.IsMatch(creditsName))
                             {
-                                System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedCreditNoteImports\" + ordersName + "Error.txt", "Credit failed to import into Sage as Sales Return. Error message: \n" + ordersString);
-                                System.IO.File.Move(files, directoryLoc + @"\Exports\FailedCreditNoteImports\" + ordersName);
-                                File.AppendAllText(directoryLoc + @"\logging.txt", "Credit failed to import: " + ordersString);
+                                System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedCreditNoteImports\" + creditsName + "Error.txt", "Credit failed to import into Sage as Sales Return. Error message: \n" + creditsString);
+                                System.IO.File.Move(filePath, directoryLoc + @"\Exports\FailedCreditNoteImports\" + creditsName);
+                                File.AppendAllText(directoryLoc + @"\logging.txt", "Credit failed to import: " + creditsString);
                             }
                         }
 
-                        if (sendToSage != null && sendToSageFail != null && File.Exists(files))
+                        if (sendToSage != null && sendToSageFail != null && File.Exists(filePath))
                         {
                             sr1.Close();
-                            if (glob.IsMatch(ordersName))
+                            if (glob.IsMatch(creditsName))
                             {
-                                System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedCreditNoteImports\" + ordersName + "Error.txt", "Credit failed to import into Sage As Sales Return. Error message: \n"
-                                    + ordersString);
-                                System.IO.File.Move(files, directoryLoc + @"\Exports\FailedCreditNoteImports\" + ordersName);
-                                File.AppendAllText(directoryLoc + @"\logging.txt", "Credit failed to import: " + ordersString);
+                                System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedCreditNoteImports\" + creditsName + "Error.txt", "Credit failed to import into Sage As Sales Return. Error message: \n"
+                                    + creditsString);
+                                System.IO.File.Move(filePath, directoryLoc + @"\Exports\FailedCreditNoteImports\" + creditsName);
+                                File.AppendAllText(directoryLoc + @"\logging.txt", "Credit failed to import: " + creditsString);
                             }
                         }
                     }
