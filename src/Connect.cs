@@ -26,9 +26,6 @@ namespace Sage200_SDK_Orders
                 // Company index 0 is used, so whichever company the installation lists first
                 // becomes active.
                 application.ActiveCompany = application.Companies[0];
-
-                StringBuilder sb = new StringBuilder();
-                sb.Append("Successfully logged on to " + application.ActiveCompany.Name);
             }
             catch (Exception ex)
             {

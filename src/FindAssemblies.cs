@@ -39,13 +39,10 @@ namespace Sage200_SDK_Orders
                 key.Close();
             }
 
-            StringBuilder sb = new StringBuilder();
-
             // Load assembly and call resolver method
             if (!string.IsNullOrEmpty(installLocation))
             {
                 string assemblyPath = Path.Combine(installLocation, DEFAULT_ASSEMBLY);
-                sb.Append("Loaded assemblies: " + assemblyPath);
                 // If the file is missing, nothing is loaded and no error is raised.
                 if (File.Exists(assemblyPath))
                 {

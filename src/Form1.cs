@@ -115,8 +115,6 @@ namespace Sage200_SDK_Orders
                 }
 
                 //ensure we're connected to the correct Sage Company
-                StringBuilder sb = new StringBuilder();
-                sb.Append("Successfully logged on to " + application.ActiveCompany.Name);
 
                 MessageBox.Show("Successfully logged on to " + application.ActiveCompany.Name);
             }
@@ -371,10 +369,10 @@ namespace Sage200_SDK_Orders
                     {
                         // Any column whose name contains "AnalysisCode" is passed on with its
                         // name, so several analysis columns are supported.
-                        if (x.ToString().Contains("AnalysisCode"))
+                        if (x.Contains("AnalysisCode"))
                         {
-                            string analysis = csvReader.GetField<string>(x.ToString());
-                            sales.AddAnalysisCodes(sopOrder, x.ToString(), analysis);
+                            string analysis = csvReader.GetField<string>(x);
+                            sales.AddAnalysisCodes(sopOrder, x, analysis);
 
                         }
                     }
@@ -428,13 +426,12 @@ namespace Sage200_SDK_Orders
             // A comment line is added even when the value is empty or the column is missing.
             sales.AddCommentLine(sopOrder, ledger, commentAsLine);
 
-            string response = "";
             //final step: after every line combines lines into an order 
             sopOrder.Confirm(true, true, true);
             sopOrder.Post(true, true);
 
-            // response is never assigned, so the result is the order's text plus an empty line.
-            return $"{sopOrder}" + "\n" + response;
+            // The result is the order's text plus an empty line.
+            return $"{sopOrder}" + "\n";
         }
 
 
@@ -657,10 +654,10 @@ namespace Sage200_SDK_Orders
 
                     foreach (string x in headers)
                     {
-                        if (x.ToString().Contains("AnalysisCode"))
+                        if (x.Contains("AnalysisCode"))
                         {
-                            string analysis = csvReader.GetField<string>(x.ToString());
-                            credits.AddAnalysisCodes(sopReturn, x.ToString(), analysis);
+                            string analysis = csvReader.GetField<string>(x);
+                            credits.AddAnalysisCodes(sopReturn, x, analysis);
                         }
                     }
 

@@ -121,7 +121,6 @@ application.Connect();
                         // by name as in /ordersv2.
                         application.ActiveCompany = application.Companies[companyID];
 
-                        var sb = new StringBuilder();
 
 
                     }
@@ -187,9 +186,9 @@ application.Connect();
                                 // inner exception or help link becomes an empty line.
                                 System.IO.File.WriteAllText(directoryLoc + @"\Exports\FailedOrderImports\" + ordersString + "Error.txt", e.ToString() + "\n" +
                                     e.HResult.ToString() + "\n" +
-                                    e.Message.ToString() + "\n" +
+                                    e.Message + "\n" +
                                     e.InnerException?.ToString() + "\n" +
-                                    e.HelpLink?.ToString() + "\n" +
+                                    e.HelpLink + "\n" +
                                     e.Data.ToString());
 
                                 System.IO.File.Delete(directoryLoc + @"\Exports\FailedOrderImports\" + ordersString);
@@ -327,8 +326,6 @@ application.Connect();
                             File.AppendAllText(directoryLoc + @"\logging.txt", "Company Name Not Found. Ensure Company name is exactly as available in Sage. Connected to first Company instead.\n");
                         }
 
-                        var sb = new StringBuilder();
-                        sb.Append("Successfully logged on to " + application.ActiveCompany.Name);
                         File.AppendAllText(directoryLoc + @"\logging.txt", "Successfully logged on to " + application.ActiveCompany.Name + ".\n");
 
                     }
@@ -553,8 +550,6 @@ application.Connect();
                             File.AppendAllText(directoryLoc + @"\logging.txt", "Company Name Not Found. Ensure Company name is exactly as available in Sage. Connected to first Company instead.\n");
                         }
 
-                        var sb = new StringBuilder();
-                        sb.Append("Successfully logged on to " + application.ActiveCompany.Name);
                         
                     }
                     catch (Exception e)
@@ -701,8 +696,6 @@ application.Connect();
                         // companyID is used as a position in application.Companies.
                         application.ActiveCompany = application.Companies[companyID];
 
-                        var sb = new StringBuilder();
-                        sb.Append("Successfully logged on to " + application.ActiveCompany.Name);
 
                     }
                     catch (Exception e)
@@ -822,7 +815,6 @@ application.Connect();
                         // companyID is used as a position in application.Companies.
                         application.ActiveCompany = application.Companies[companyID];
 
-                        var sb = new StringBuilder();
 
                     }
                     catch (Exception e)
@@ -981,8 +973,6 @@ application.Connect();
                             File.AppendAllText(directoryLoc + @"\logging.txt", "Company Name Not Found. Ensure Company name is exactly as available in Sage. Connected to first Company instead.\n");
                         }
 
-                        var sb = new StringBuilder();
-                        sb.Append("Successfully logged on to " + application.ActiveCompany.Name);
                         File.AppendAllText(directoryLoc + @"\logging.txt", "Successfully logged on to " + application.ActiveCompany.Name + ".\n");
 
                     }
@@ -1085,7 +1075,7 @@ application.Connect();
                 System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
                 // Window mode shows a fresh Form1. The hidden instance above is created only when
                 // arguments are given.
-                System.Windows.Forms.Application.Run((Form)new Sage200_SDK_Orders.Form1());
+                System.Windows.Forms.Application.Run(new Sage200_SDK_Orders.Form1());
             }
         }
     }

@@ -16,7 +16,7 @@ namespace Sage200_SDK_Orders
         /// <exception cref="ArgumentException">No customer has that account reference.</exception>
         public void SelectCustomer(Sage.Accounting.SOP.SOPOrder order, Sage.Accounting.SOP.SOPLedger ledger, string customerCode, string id, string reference, string date, string deliveryDate)
         {
-            SelectCustomer((Sage.Accounting.SOP.SOPDocument)order, ledger, customerCode, id, reference, date);
+            SelectCustomer(order, ledger, customerCode, id, reference, date);
             order.PromisedDeliveryDate = ParseDate(deliveryDate);
         }
 
