@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Sage200_SDK_Orders.Tests
 {
-    /// <summary>The command-line jobs, run through the built program.</summary>
+    /// <summary>The command-line commands, run through the built program.</summary>
     public class CommandLineTests
     {
         [Fact]
