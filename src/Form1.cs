@@ -309,7 +309,6 @@ namespace Sage200_SDK_Orders
             var sopOrder = new Sage.Accounting.SOP.SOPOrder();
             var ledger = Sage.Accounting.SOP.SOPLedger.CreateNew();
             sopOrder.EntryType = Sage.Accounting.SOP.SOPOrderEntryTypeEnum.SOP_EntryTypeEnum_OrderEntry;
-            var line = new Sage.Accounting.SOP.SOPStandardItemLine();
 
 
             // Index
