@@ -257,10 +257,10 @@ namespace Sage200_SDK_Orders
                     {
                         // Each file is handled on its own, so one failed quote does not stop the
                         // rest of the folder.
-                        string orderResults = CreateQuote(file, allowZeroStock);
-                        Console.WriteLine(orderResults);
+                        string quoteResults = CreateQuote(file, allowZeroStock);
+                        Console.WriteLine(quoteResults);
                         file.Close();
-                        System.IO.File.WriteAllText(applicationExportLoc + @"\Exports\SuccessfulQuoteImports\" + currentFile + "Results.txt", orderResults);
+                        System.IO.File.WriteAllText(applicationExportLoc + @"\Exports\SuccessfulQuoteImports\" + currentFile + "Results.txt", quoteResults);
 
                         System.IO.File.Delete(applicationExportLoc + @"\Exports\SuccessfulQuoteImports\" + currentFile);
                         System.IO.File.Move(f, applicationExportLoc + @"\Exports\SuccessfulQuoteImports\" + currentFile);
@@ -747,10 +747,10 @@ namespace Sage200_SDK_Orders
                     StreamReader file = new StreamReader(f);
                     try
                     {
-                        string orderResults = CreateCredit(file, allowZeroStock);
-                        Console.WriteLine(orderResults);
+                        string creditResults = CreateCredit(file, allowZeroStock);
+                        Console.WriteLine(creditResults);
                         file.Close();
-                        System.IO.File.WriteAllText(applicationExportLoc + @"\Exports\SuccessfulCreditNoteImports\" + currentFile + "Results.txt", orderResults);
+                        System.IO.File.WriteAllText(applicationExportLoc + @"\Exports\SuccessfulCreditNoteImports\" + currentFile + "Results.txt", creditResults);
 
                         System.IO.File.Delete(applicationExportLoc + @"\Exports\SuccessfulCreditNoteImports\" + currentFile);
                         System.IO.File.Move(f, applicationExportLoc + @"\Exports\SuccessfulCreditNoteImports\" + currentFile);
